@@ -1,0 +1,8 @@
+/// <summary>
+/// Direction of a fade: In or Out.
+/// </summary>
+public enum Fade
+{
+	In,
+	Out
+}
