@@ -65,6 +65,7 @@ public class Fader : MonoBehaviour
             renderer.material.color = Color.Lerp(currentColor,targetColor,time / fadeTime);
             yield return null;
         }
+        renderer.material.color = targetColor;
 
         // A fully clear overlay is hidden so it costs nothing to draw.
         if(targetOpacity == 0)

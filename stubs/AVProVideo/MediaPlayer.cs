@@ -95,7 +95,7 @@ namespace RenderHeads.Media.AVProVideo
             }
             else if (seeking)
             {
-                seeking = false;
+                seeking = timeMs != seekMs;
                 timeMs = seekMs;
             }
             else if (playing)
@@ -113,7 +113,10 @@ namespace RenderHeads.Media.AVProVideo
         public void Stop() => Pause();
         public void Rewind() => timeMs = 0;
 
-        /// <summary>The time moves at the player's next Update.</summary>
+        /// <summary>
+        /// The player's next Update moves the time; the seek ends at the Update after that, so the
+        /// frame's coroutines see it under way.
+        /// </summary>
         public void Seek(float ms)
         {
             seekMs = ms;
