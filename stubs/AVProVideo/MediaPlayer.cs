@@ -63,7 +63,7 @@ namespace RenderHeads.Media.AVProVideo
         {
             try
             {
-                using (var response = await http.GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
+                using (var response = await http.GetAsync(url, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
                     return response.IsSuccessStatusCode;
             }
             catch (Exception)

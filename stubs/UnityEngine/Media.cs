@@ -132,9 +132,9 @@ namespace UnityEngine
         {
             try
             {
-                using (var response = await http.GetAsync(url))
+                using (var response = await http.GetAsync(url).ConfigureAwait(false))
                 {
-                    bytesDownloaded = (await response.Content.ReadAsByteArrayAsync()).Length;
+                    bytesDownloaded = (await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false)).Length;
                     if (!response.IsSuccessStatusCode)
                         error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
