@@ -89,8 +89,9 @@ public class VideoContentHandler : MonoBehaviour {
 				PlayerPrefs.SetInt ("UseFallback", videoChoice);
 				startVideo (true);
 			}
-			// The listener is removed after the first error.
-			mp.Events.RemoveListener (OnVideoEvent);
+			// The listener is removed once the lowest level has failed too.
+			else
+				mp.Events.RemoveListener (OnVideoEvent);
 		}
 	}
 

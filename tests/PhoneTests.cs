@@ -83,7 +83,7 @@ public class PhoneTests : AppTest
     }
 
     [Fact]
-    public void ASpeedAtAThresholdDoesNotQualifyAndOnlyTheFirstErrorFallsBack()
+    public void ASpeedAtAThresholdDoesNotQualifyAndEachErrorFallsBackToTheLowest()
     {
         files["video_medium.mp4"] = new byte[1];
         LoadAtSpeed(20);
@@ -92,9 +92,9 @@ public class PhoneTests : AppTest
 
         files.Clear();
         LoadAtSpeed(21);
-        Until(() => PlayerPrefs.GetInt("UseFallback") == 1);
+        Until(() => PlayerPrefs.GetInt("UseFallback") == 2);
         Run(1);
-        Assert.Equal(1, Find<VideoContentHandler>().videoChoice);
+        Assert.Equal(2, Find<VideoContentHandler>().videoChoice);
     }
 
     [Fact]
