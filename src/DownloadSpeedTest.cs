@@ -85,18 +85,21 @@ public class DownloadSpeedTest : MonoBehaviour
         // timing.
         WWW www = new WWW(serverroot[i] + testImage + "?dontcache=" + (DateTime.UtcNow.ToString()));
         yield return www;
+        Destroy(tex);
 
         if(string.IsNullOrEmpty(www.error) && www.bytesDownloaded == testImageSize)
         {
             speed[i] = Time.realtimeSinceStartup - downloadStart[i];
             Debug.Log("Speed Test from " + serverroot[i] + ", time: " + speed[i]);
             downloading -= 1;
+            www.Dispose();
         }
         else
         {
             speed[i] = float.MaxValue;
             Debug.Log("Speed Test from " + serverroot[i] + ", failed!");
             downloading -= 1;
+            www.Dispose();
             yield break;
         }
 

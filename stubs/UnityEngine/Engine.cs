@@ -17,6 +17,9 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => o != null && !o.destroyed;
 
+        /// <summary>Only assets (a texture) are destroyed by the code: they are marked so.</summary>
+        public static void Destroy(Object obj) => obj.destroyed = true;
+
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
         public static Object FindObjectOfType(Type type) =>

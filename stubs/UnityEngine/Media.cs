@@ -119,7 +119,7 @@ namespace UnityEngine
     }
 
     /// <summary>A real HTTP GET; error is set when it fails or the status is not 2xx.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient http = new HttpClient();
         readonly Task request;
@@ -146,5 +146,8 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting => !request.IsCompleted;
+
+        /// <summary>Holds nothing to release: the body is dropped once it is counted.</summary>
+        public void Dispose() { }
     }
 }
