@@ -100,12 +100,12 @@ public class VideoContentHandler : MonoBehaviour {
 		mp.Control.CloseVideo ();
 	}
 
-	void findVideo(float kbps){
-		// For example, with speeds {5000, 2000, 0} and 3000 kbps, index 1 is chosen. Strict
+	void findVideo(float mbps){
+		// For example, with speeds {5, 2, 0} and 3 Mbps, index 1 is chosen. Strict
 		// greater-than means a speed exactly equal to a threshold does not qualify.
 		videoChoice = videoFormats.Length - 1;
 		for (int i=0; i< videoFormats.Length - 1; i ++){
-			if(videoFormats[i].requiredSpeed < kbps){
+			if(videoFormats[i].requiredSpeed < mbps){
 				videoChoice = i;
 				break;
 			}
