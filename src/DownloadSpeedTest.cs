@@ -25,10 +25,9 @@ public class DownloadSpeedTest : MonoBehaviour
 
     float[] downloadStart;
     /// <summary>
-    /// Holds elapsed seconds per server, not a rate, so smaller is faster. Failures hold
-    /// float.MaxValue.
+    /// Elapsed seconds per server, so smaller is faster. Failures hold float.MaxValue.
     /// </summary>
-    float[] speed;
+    float[] downloadTime;
     /// <summary>
     /// Counts tests still running. SetFastest waits until it reaches zero, so each test must
     /// decrement it exactly once.
@@ -45,7 +44,7 @@ public class DownloadSpeedTest : MonoBehaviour
 
     public void doSpeedTest()
     {
-        // findFastest reads speed[0], so at least one server is required.
+        // findFastest reads downloadTime[0], so at least one server is required.
         if(serverroot.Length < 1)
             throw new UnityException("Not enough server or speed threshold info!");
 
@@ -55,7 +54,7 @@ public class DownloadSpeedTest : MonoBehaviour
         if(DoneEvent == null)
             DoneEvent = new UnityEvent();
         
-        speed = new float[serverroot.Length];
+        downloadTime = new float[serverroot.Length];
         downloadStart = new float[serverroot.Length];
         
         downloading = serverroot.Length; // number of threads to wait for
@@ -89,14 +88,14 @@ public class DownloadSpeedTest : MonoBehaviour
 
         if(string.IsNullOrEmpty(www.error) && www.bytesDownloaded == testImageSize)
         {
-            speed[i] = Time.realtimeSinceStartup - downloadStart[i];
-            Debug.Log("Speed Test from " + serverroot[i] + ", time: " + speed[i]);
+            downloadTime[i] = Time.realtimeSinceStartup - downloadStart[i];
+            Debug.Log("Speed Test from " + serverroot[i] + ", time: " + downloadTime[i]);
             downloading -= 1;
             www.Dispose();
         }
         else
         {
-            speed[i] = float.MaxValue;
+            downloadTime[i] = float.MaxValue;
             Debug.Log("Speed Test from " + serverroot[i] + ", failed!");
             downloading -= 1;
             www.Dispose();
@@ -114,14 +113,14 @@ public class DownloadSpeedTest : MonoBehaviour
 
         int serverIndex = findFastest();
         // Only MaxValue remains when every server failed.
-        if( speed[serverIndex] != float.MaxValue )
+        if( downloadTime[serverIndex] != float.MaxValue )
         {
             PlayerPrefs.SetString("StreamingServerRoot", serverroot[serverIndex]);
             StreamingServerRoot = PlayerPrefs.GetString("StreamingServerRoot");
             Debug.Log("Fastest: " + StreamingServerRoot);
 
-            // Mbps = (bits/1,048,576) / speed
-            float downloadMegaBits = testImageSize / speed[serverIndex] / 1048576f * 8;
+            // Mbps = (bits/1,048,576) / seconds
+            float downloadMegaBits = testImageSize / downloadTime[serverIndex] / 1048576f * 8;
             PlayerPrefs.SetFloat("StreamingSpeed", downloadMegaBits);
             Debug.Log("Best download speed: " + downloadMegaBits);
 
@@ -141,15 +140,15 @@ public class DownloadSpeedTest : MonoBehaviour
     int findFastest()
     {   // return the index with the fastest speed result
 
-        float min = speed[0];
+        float min = downloadTime[0];
         int index = 0;
 
 
         for(int i = 1; i < serverroot.Length; i++)
         {
-            if(speed[i] < min)
+            if(downloadTime[i] < min)
             {
-                min = speed[i];
+                min = downloadTime[i];
                 index = i;
             }
         }
