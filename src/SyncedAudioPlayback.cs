@@ -49,9 +49,9 @@ public class SyncedAudioPlayback : MonoBehaviour
 			{
 				yield return ObbExtractor.extractFromObb (files, false);
 			}
-			var audioSource = ObbExtractor.getStreamingAssetsPath () + Path.DirectorySeparatorChar + spatDecoder.file;
-			Debug.LogFormat("Opening and playing audio from {0}", audioSource);
-			spatDecoder.open (audioSource, ChannelMap.TBE_8_2);
+			var audioPath = ObbExtractor.getStreamingAssetsPath () + Path.DirectorySeparatorChar + spatDecoder.file;
+			Debug.LogFormat("Opening and playing audio from {0}", audioPath);
+			spatDecoder.open (audioPath, ChannelMap.TBE_8_2);
 		}
 
 		if (audioSource == null)
