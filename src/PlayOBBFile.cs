@@ -102,8 +102,7 @@ public class PlayOBBFile : MonoBehaviour {
 		return exists;
 	}
 	bool OBBContentExists(string filepath){
-		bool exists = false;
-		exists = File.Exists(filepath);
+		bool exists = File.Exists(filepath);
 		Debug.Log("File " + filepath + " exists: " + exists);
 		if (exists)
 			fileContentFound = true;
