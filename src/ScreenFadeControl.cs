@@ -7,7 +7,7 @@ public class ScreenFadeControl : MonoBehaviour
 	/// <summary>
 	/// Draws one quad over the whole screen in the fade material's colour.
 	/// </summary>
-	void OnCustomPostRender()
+	void OnPostRender()
 	{
 		fadeMaterial.SetPass(0);
 

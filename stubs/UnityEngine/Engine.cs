@@ -251,7 +251,7 @@ namespace UnityEngine
                     coroutine.Resume();
             coroutines.RemoveAll(c => c.done);
             foreach (var camera in Live().OfType<Camera>().Where(c => c.enabled))
-                camera.gameObject.components.ForEach(c => Send(c, "OnCustomPostRender"));
+                camera.gameObject.components.ForEach(c => Send(c, "OnPostRender"));
             if (pendingScene is int index)
                 Load(index);
         }
